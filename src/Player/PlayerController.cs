@@ -101,8 +101,7 @@ namespace Code.Gameplay.Player
         {
             if (forwardSpeed < maxSpeed)
             {
-                float nextCalculatedSpeed = forwardSpeed + amount;
-                forwardSpeed = Mathf.Min(nextCalculatedSpeed, maxSpeed);
+                forwardSpeed = Mathf.Min(forwardSpeed + amount, maxSpeed);
             }
         }
         
