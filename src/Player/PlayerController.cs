@@ -105,27 +105,27 @@ namespace Code.Gameplay.Player
             }
         }
         
-        private void OnTriggerEnter(Collider foreign)
+        private void OnTriggerEnter(Collider other)
         {
-            if (foreign.CompareTag("Obstacle"))
+            if (other.CompareTag("Obstacle"))
             {
                 Die();
             }
             
-            if (foreign.CompareTag("Coin"))
+            if (other.CompareTag("Coin"))
             {
                 int coinsToAdd = _isDoubleCoins ? 2 : 1;
                 for (int i = 0; i < coinsToAdd; i++)
                 {
                     GameplayController.Instance.AddCoin();
                 }
-                Destroy(foreign.gameObject);
+                Destroy(other.gameObject);
             }
 
-            if (foreign.CompareTag("BonusX2"))
+            if (other.CompareTag("BonusX2"))
             {
                 ActivateDoubleCoins(10f);
-                Destroy(foreign.gameObject);
+                Destroy(other.gameObject);
             }
         }
         
